@@ -1,0 +1,15 @@
+using System;
+
+namespace GoogleMobileAds.Api
+{
+    /// <summary>
+    /// Failed to load event arguments.
+    /// </summary>
+    public class AdFailedToLoadEventArgs : EventArgs
+    {
+        /// <summary>
+        /// Text describing why the ad failed to load.
+        /// </summary>
+        public string Message { get; set; }
+    }
+}
