@@ -102,7 +102,6 @@ public class CarMovement : MonoBehaviour
 		if (!LevelController.Instance.playing)
 		{
 			MovSpeed = 0;
-			rotSpeed = 0f;
 			return;
 		}
 		
@@ -212,7 +211,6 @@ public class CarMovement : MonoBehaviour
 	    if (!LevelController.Instance.playing)
 	    {
 		    MovSpeed = 0;
-		    rotSpeed = 0f;
 		    return;
 	    }
 
