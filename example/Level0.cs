@@ -46,7 +46,7 @@ public static class Level0
 		Obstacle(root, LevelController.items.taxi, 18);
 		Obstacle(root, LevelController.items.coche2, 26);
 		Obstacle(root, LevelController.items.coche1, 34);
-		Trigger(root, "Boost", new Vector3(0, 0, 50)).AddComponent<BoostItem>();
+		Trigger(root, "Boost", new Vector3(-10, 0, 40)).AddComponent<BoostItem>();
 		Trigger(root, "Goal", new Vector3(0, 0, 90));
 
 		var pedestrian = Add<Character>(root, "Pedestrian", new Vector3(8, 0, 0));

@@ -3,8 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// Does the host's part: runs the boot scene, then plays Level0 with the keys and buttons a player
-/// would use, printing what happens.
+/// Runs the boot scene, then plays Level0 as a player would, printing what happens.
 /// </summary>
 public static class Program
 {
@@ -60,6 +59,6 @@ public static class Program
 	static void Report(CarMovement truck, LevelController level)
 	{
 		Console.WriteLine($"t={Time.time:0.00}s speed {truck.MovSpeed:0.0} position {truck.transform.position} " +
-			$"heading {truck.transform.eulerAngles.y:0} score {level.scoreText.text} counter {level.counterText.text}");
+			$"score {level.scoreText.text} counter {level.counterText.text}");
 	}
 }

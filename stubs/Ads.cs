@@ -43,9 +43,7 @@ namespace GoogleMobileAds.Api
 		}
 	}
 
-	/// <summary>
-	/// Watched to its end: the reward is granted before the ad closes.
-	/// </summary>
+	// Watched to its end: the reward is granted before the ad closes.
 	public class RewardedAd : InterstitialAd
 	{
 		public event EventHandler OnUserEarnedReward;
@@ -60,9 +58,7 @@ namespace GoogleMobileAds.Api
 
 namespace AudienceNetwork
 {
-	/// <summary>
-	/// The same stand-in under Facebook's name.
-	/// </summary>
+	// The same stand-in under Facebook's name.
 	public class InterstitialAd : GoogleMobileAds.Api.InterstitialAd
 	{
 		public InterstitialAd(string placementId) : base(placementId)

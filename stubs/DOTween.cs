@@ -23,15 +23,15 @@ namespace DG.Tweening
 			return this;
 		}
 
-		/// <summary>
-		/// Moves the tween on by time; true once it has reached its end.
-		/// </summary>
+		// Moves the tween on by time; true once it has reached its end.
 		internal bool Advance(float time, bool callbacks)
 		{
 			apply ??= begin();
 			elapsed += time;
-			apply(duration > 0 ? Math.Min(1f, elapsed / duration) : 1f);
-			if (elapsed < duration)
+			// Half a millisecond of slack keeps float sums of frame times from missing the end.
+			bool end = elapsed >= duration - 0.0005f;
+			apply(end ? 1f : elapsed / duration);
+			if (!end)
 				return false;
 			if (callbacks)
 				onComplete?.Invoke();
@@ -41,16 +41,14 @@ namespace DG.Tweening
 
 	public static class DOTween
 	{
-		static readonly List<Tween> tweens = new List<Tween>();
+		static readonly List<Tween> tweens = new();
 
 		static DOTween()
 		{
 			Engine.tick += Update;
 		}
 
-		/// <summary>
-		/// begin reads the start value and returns what sets the value at a progress from 0 to 1.
-		/// </summary>
+		// begin reads the start value and returns what sets the value at a progress from 0 to 1.
 		internal static Tween Play(float duration, Func<Action<float>> begin)
 		{
 			var tween = new Tween { duration = duration, begin = begin };
@@ -72,9 +70,7 @@ namespace DG.Tweening
 					tweens.Remove(tween);
 		}
 
-		/// <summary>
-		/// Brings the running tweens to their end at once.
-		/// </summary>
+		// Brings the running tweens to their end at once.
 		public static void CompleteAll(bool withCallbacks = false)
 		{
 			foreach (var tween in tweens.ToArray())
@@ -82,9 +78,7 @@ namespace DG.Tweening
 					tween.Advance(float.PositiveInfinity, withCallbacks);
 		}
 
-		/// <summary>
-		/// With complete, the tweens that callbacks start are completed as well, until none runs.
-		/// </summary>
+		// With complete, the tweens that callbacks start are completed as well, until none runs.
 		public static void KillAll(bool complete = false)
 		{
 			while (complete && tweens.Count > 0)

@@ -60,9 +60,7 @@ namespace UnityEngine
 
 		internal static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
-		/// <summary>
-		/// Read back in [0, 360), from the same Z, X, Y order that Euler applies.
-		/// </summary>
+		// Read back in [0, 360), from the same Z, X, Y order that Euler applies.
 		public Vector3 eulerAngles => new Vector3(
 			Degrees(MathF.Asin(Math.Clamp(2 * (w * x - y * z), -1, 1))),
 			Degrees(MathF.Atan2(2 * (x * z + w * y), 1 - 2 * (x * x + y * y))),
@@ -115,9 +113,7 @@ namespace UnityEngine
 	{
 		static readonly System.Random random = new System.Random();
 
-		/// <summary>
-		/// From min up to, not including, max.
-		/// </summary>
+		// From min up to, not including, max.
 		public static int Range(int min, int max) => random.Next(min, max);
 		public static float value => (float)random.NextDouble();
 	}

@@ -15,9 +15,7 @@ namespace UnityEngine
 		public string name;
 		internal bool isDestroyed;
 
-		/// <summary>
-		/// False when null or destroyed, as Unity's objects are.
-		/// </summary>
+		// False when null or destroyed, as Unity's objects are.
 		public static implicit operator bool(Object o) => o != null && !o.isDestroyed;
 
 		public static void Destroy(Object obj, float t = 0f)
@@ -25,16 +23,12 @@ namespace UnityEngine
 			Engine.destroys.Add((obj, Time.time + t));
 		}
 
-		/// <summary>
-		/// Copies the object with its children and the public fields of their components;
-		/// references into the original point into the copy.
-		/// </summary>
+		// Copies the object with its children and the public fields of their components; references
+		// into the original point into the copy.
 		public static GameObject Instantiate(GameObject original)
 		{
 			var map = new Dictionary<object, object>();
 			var copy = Copy(original, null, map);
-			copy.transform.localRotation = original.transform.rotation;
-			copy.transform.localPosition = original.transform.position;
 			foreach (var pair in map)
 				if (pair.Key is Component c && !(c is Transform))
 					foreach (var field in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
@@ -45,11 +39,10 @@ namespace UnityEngine
 
 		static GameObject Copy(GameObject original, Transform parent, Dictionary<object, object> map)
 		{
-			var go = new GameObject(original.name) { tag = original.tag };
-			go.activeSelf = original.activeSelf;
+			var go = new GameObject(original.name) { tag = original.tag, activeSelf = original.activeSelf };
 			go.transform.Attach(parent);
-			go.transform.localPosition = original.transform.localPosition;
-			go.transform.localRotation = original.transform.localRotation;
+			go.transform.position = original.transform.position;
+			go.transform.rotation = original.transform.rotation;
 			go.transform.localScale = original.transform.localScale;
 			map[original] = go;
 			map[original.transform] = go.transform;
@@ -79,7 +72,7 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public bool activeSelf { get; internal set; } = true;
 		public readonly Transform transform;
-		internal readonly List<Component> components = new List<Component>();
+		internal readonly List<Component> components = new();
 
 		public GameObject(string name = "GameObject")
 		{
@@ -113,9 +106,7 @@ namespace UnityEngine
 			Wake();
 		}
 
-		/// <summary>
-		/// Runs Awake, once, on the components of this object and its children once they are active.
-		/// </summary>
+		// Runs Awake, once, on the components of this object and its children once they are active.
 		internal void Wake()
 		{
 			if (!activeInHierarchy)
@@ -146,9 +137,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-		/// <summary>
-		/// This object's first, then those of its active children, depth first.
-		/// </summary>
+		// This object's first, then those of its active children, depth first.
 		public T[] GetComponentsInChildren<T>()
 		{
 			var found = gameObject.components.OfType<T>().ToList();
@@ -158,10 +147,8 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		/// <summary>
-		/// Calls the method of that name, public or private, as Unity sends its messages; missing
-		/// arguments take their defaults.
-		/// </summary>
+		// Calls the method of that name, public or private, as Unity sends its messages; missing
+		// arguments take their defaults.
 		internal object Send(string message, params object[] args)
 		{
 			var method = GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
@@ -175,12 +162,10 @@ namespace UnityEngine
 		public Vector3 localPosition;
 		public Quaternion localRotation = Quaternion.identity;
 		public Vector3 localScale = Vector3.one;
-		internal readonly List<Transform> children = new List<Transform>();
+		internal readonly List<Transform> children = new();
 		Transform _parent;
 
-		/// <summary>
-		/// Setting it keeps the world pose.
-		/// </summary>
+		// Setting it keeps the world pose.
 		public Transform parent
 		{
 			get => _parent;
@@ -236,9 +221,7 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	/// <summary>
-	/// Plain physics: no gravity and no forces; MovePosition moves the body at once.
-	/// </summary>
+	// Plain physics: no gravity and no forces; MovePosition moves the body at once.
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity, angularVelocity, centerOfMass;
@@ -246,9 +229,7 @@ namespace UnityEngine
 		public void MovePosition(Vector3 position) => transform.position = position;
 	}
 
-	/// <summary>
-	/// A sphere of the given radius around its object's position.
-	/// </summary>
+	// A sphere of the given radius around its object's position.
 	public class Collider : Component
 	{
 		public bool enabled = true;
@@ -267,7 +248,7 @@ namespace UnityEngine
 
 	public class Material
 	{
-		readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
+		readonly Dictionary<string, Vector2> offsets = new();
 
 		public void SetTextureOffset(string name, Vector2 value) => offsets[name] = value;
 		public Vector2 GetTextureOffset(string name) => offsets.GetValueOrDefault(name);
@@ -277,9 +258,7 @@ namespace UnityEngine
 	{
 		Material _material;
 
-		/// <summary>
-		/// This renderer's own material.
-		/// </summary>
+		// This renderer's own material.
 		public Material material => _material ??= new Material();
 	}
 
@@ -291,9 +270,7 @@ namespace UnityEngine
 	{
 	}
 
-	/// <summary>
-	/// Plays nothing: each sound started or stopped is written to the console.
-	/// </summary>
+	// Plays nothing: each sound started or stopped is written to the console.
 	public class AudioSource : Component
 	{
 		public AudioClip clip;
@@ -322,12 +299,10 @@ namespace UnityEngine
 		public static void Log(object message) => Console.WriteLine(message);
 	}
 
-	/// <summary>
-	/// Kept in memory for the run.
-	/// </summary>
+	// Kept in memory for the run.
 	public static class PlayerPrefs
 	{
-		internal static readonly Dictionary<string, int> ints = new Dictionary<string, int>();
+		internal static readonly Dictionary<string, int> ints = new();
 
 		public static int GetInt(string key, int defaultValue = 0) => ints.GetValueOrDefault(key, defaultValue);
 		public static void SetInt(string key, int value) => ints[key] = value;
@@ -337,14 +312,12 @@ namespace UnityEngine
 
 	public static class Input
 	{
-		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> down = new(), up = new();
 
 		public static bool GetKeyDown(KeyCode key) => down.Contains(key);
 		public static bool GetKeyUp(KeyCode key) => up.Contains(key);
 
-		/// <summary>
-		/// Press and Release hold for the next frame that Engine.Step runs.
-		/// </summary>
+		// Press and Release hold for the next frame that Engine.Step runs.
 		public static void Press(KeyCode key) => down.Add(key);
 		public static void Release(KeyCode key) => up.Add(key);
 
@@ -362,22 +335,18 @@ namespace UnityEngine
 		public static float fixedDeltaTime => 0.02f;
 	}
 
-	/// <summary>
-	/// The host's loop: Engine.Step runs one frame of 0.02 seconds.
-	/// </summary>
+	// The host's loop: Engine.Step runs one frame of 0.02 seconds.
 	public static class Engine
 	{
-		internal static readonly List<GameObject> objects = new List<GameObject>();
-		internal static readonly List<(MonoBehaviour owner, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
-		internal static readonly List<(MonoBehaviour owner, IEnumerator routine, float time)> routines = new List<(MonoBehaviour, IEnumerator, float)>();
-		internal static readonly List<(Object obj, float time)> destroys = new List<(Object, float)>();
+		internal static readonly List<GameObject> objects = new();
+		internal static readonly List<(MonoBehaviour owner, string method, float time)> invokes = new();
+		internal static readonly List<(MonoBehaviour owner, IEnumerator routine, float time)> routines = new();
+		internal static readonly List<(Object obj, float time)> destroys = new();
 		internal static event Action tick;
-		static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
+		static HashSet<(Collider, Collider)> contacts = new();
 
-		/// <summary>
-		/// Start where due, then FixedUpdate, the contacts, Update, coroutines, invokes, tweens and
-		/// LateUpdate; then the destroys that are due and a scene load that was asked for.
-		/// </summary>
+		// Start where due, then FixedUpdate, the contacts, Update, coroutines, invokes, tweens and
+		// LateUpdate; then the destroys that are due and a scene load that was asked for.
 		public static void Step()
 		{
 			Time.time += Time.deltaTime;
@@ -405,9 +374,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>
-		/// An empty scene, as at a new run.
-		/// </summary>
+		// An empty scene, as at a new run.
 		public static void Reset()
 		{
 			foreach (var go in objects.ToArray())
@@ -447,10 +414,8 @@ namespace UnityEngine
 				routines.Add((owner, routine, Time.time + (routine.Current is WaitForSeconds wait ? wait.seconds : Time.deltaTime)));
 		}
 
-		/// <summary>
-		/// A body's colliders against the enabled colliders of other active objects: a new contact
-		/// sends OnTriggerEnter, or OnCollisionEnter, to both objects once, until they part.
-		/// </summary>
+		// A body's colliders against the enabled colliders of other active objects: a new contact
+		// sends OnTriggerEnter, or OnCollisionEnter, to both objects once, until they part.
 		static void Contacts()
 		{
 			var colliders = objects.Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<Collider>()).Where(c => c.enabled).ToList();
@@ -498,10 +463,8 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	/// <summary>
-	/// Scenes are not built: at the end of the frame every object is destroyed and the scene asked
-	/// for is kept in loadedScene, by name or build index.
-	/// </summary>
+	// Scenes are not built: at the end of the frame every object is destroyed and the scene asked
+	// for is kept in loadedScene, by name or build index.
 	public static class SceneManager
 	{
 		public static string loadedScene { get; internal set; }
@@ -517,7 +480,7 @@ namespace UnityEngine.UI
 	public class Image : Component
 	{
 		public Sprite sprite;
-		public Color color = new Color(1, 1, 1, 1);
+		public Color color = new(1, 1, 1, 1);
 	}
 
 	public class Text : Component
