@@ -143,9 +143,9 @@ public class CarMovement : MonoBehaviour
 		_changeSpeedRate = ChangeSpeedRate + Mathf.Abs(MovSpeed / 5f);
 	    
 		
-		// A roll within 45 degrees either side of upright counts as upright; wrapped angles above
-		// 325 cover the negative side.
-		if (transform.eulerAngles.z <= 45 || transform.eulerAngles.z >= 325)
+		// A roll within 45 degrees either side of upright counts as upright; wrapped angles from
+		// 315 cover the negative side.
+		if (transform.eulerAngles.z <= 45 || transform.eulerAngles.z >= 315)
         {
             if (IsInvoking("Lose"))
                 CancelInvoke("Lose");
@@ -153,10 +153,10 @@ public class CarMovement : MonoBehaviour
             if (!_isBraking)
             {
                 if (_isThrottlePressed)
-                    MovSpeed += Time.fixedDeltaTime * _changeSpeedRate;
+                    MovSpeed += Time.deltaTime * _changeSpeedRate;
                 else
                 {
-                    MovSpeed -= Time.fixedDeltaTime * _changeSpeedRate;
+                    MovSpeed -= Time.deltaTime * _changeSpeedRate;
                     // Coasting forward decays toward zero but never flips into reverse.
                     MovSpeed = Mathf.Max(0f, MovSpeed);
                 }
@@ -164,10 +164,10 @@ public class CarMovement : MonoBehaviour
             else
             {
                 if (_isBrakePressed)
-                    MovSpeed -= Time.fixedDeltaTime * _changeSpeedRate;
+                    MovSpeed -= Time.deltaTime * _changeSpeedRate;
                 else
                 {
-                    MovSpeed += Time.fixedDeltaTime * _changeSpeedRate;
+                    MovSpeed += Time.deltaTime * _changeSpeedRate;
                     // Releasing reverse decays back up toward zero but never turns into forward
                     // motion.
                     MovSpeed = Mathf.Min(0f, MovSpeed);
@@ -317,7 +317,8 @@ public class CarMovement : MonoBehaviour
 	    DOTween.To(() => MovSpeed, x => MovSpeed = x, boostSpeed, boostLast / 2).OnComplete(
 		    () =>
 		    {
-			    DOTween.To(() => MovSpeed, x => MovSpeed = x, MaxSpeed, boostLast / 2);
+			    if (boosting)
+				    DOTween.To(() => MovSpeed, x => MovSpeed = x, MaxSpeed, boostLast / 2);
 		    });
 
 	    // Camera index 2 is excluded from the boost pull-back.
@@ -367,9 +368,9 @@ public class CarMovement : MonoBehaviour
 		    _rigidbody.velocity = new Vector3(0, _rigidbody.velocity.y, 0);
 		    _rigidbody.angularVelocity = Vector3.zero;
 		    boosting = false;
-            MovSpeed /= 2;
 		    // Finishing every running tween ends the boost ramp and camera moves at once.
 		    DOTween.CompleteAll(true);
+            MovSpeed /= 2;
 	    }
 	    
 	    if (other.tag.Equals("Holder0"))
@@ -410,5 +411,11 @@ public class CarMovement : MonoBehaviour
 	    
         if (!win)
             LevelController.Instance.Lose();
+    }
+
+    // The form that Invoke calls: Invoke by name calls only methods without parameters.
+    void Lose()
+    {
+	    Lose(false);
     }
 }

@@ -39,6 +39,7 @@ public class Updater : MonoBehaviour
     void Awake()
     {
         _instance = this;
+        DontDestroyOnLoad(gameObject);
     }
 
     void Update()

@@ -13,10 +13,13 @@ namespace UnityEngine
 	public class Object
 	{
 		public string name;
-		internal bool isDestroyed;
+		internal bool isDestroyed, kept;
 
 		// False when null or destroyed, as Unity's objects are.
 		public static implicit operator bool(Object o) => o != null && !o.isDestroyed;
+
+		// Keeps the object through scene loads.
+		public static void DontDestroyOnLoad(Object target) => target.kept = true;
 
 		public static void Destroy(Object obj, float t = 0f)
 		{
@@ -147,14 +150,12 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		// Calls the method of that name, public or private, as Unity sends its messages; missing
-		// arguments take their defaults.
-		internal object Send(string message, params object[] args)
-		{
-			var method = GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			return method?.Invoke(this, BindingFlags.DoNotWrapExceptions, null,
-				method.GetParameters().Select((p, i) => i < args.Length ? args[i] : p.DefaultValue).ToArray(), null);
-		}
+		// Calls the method of that name, public or private, that takes just these arguments, as Unity
+		// sends its messages and invokes.
+		internal object Send(string message, params object[] args) =>
+			GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+				.FirstOrDefault(m => m.Name == message && m.GetParameters().Length == args.Length)
+				?.Invoke(this, BindingFlags.DoNotWrapExceptions, null, args, null);
 	}
 
 	public class Transform : Component
@@ -331,7 +332,7 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time { get; internal set; }
-		public static float deltaTime => 0.02f;
+		public static float deltaTime { get; internal set; } = 0.02f;
 		public static float fixedDeltaTime => 0.02f;
 	}
 
@@ -344,13 +345,16 @@ namespace UnityEngine
 		internal static readonly List<(Object obj, float time)> destroys = new();
 		internal static event Action tick;
 		static HashSet<(Collider, Collider)> contacts = new();
+		static float fixedTime;
 
-		// Start where due, then FixedUpdate, the contacts, Update, coroutines, invokes, tweens and
-		// LateUpdate; then the destroys that are due and a scene load that was asked for.
-		public static void Step()
+		// One frame of frameTime seconds: Start where due, then FixedUpdate for each 0.02 seconds due,
+		// the contacts, Update, coroutines, invokes, tweens and LateUpdate; then the destroys that are
+		// due and a scene load that was asked for.
+		public static void Step(float frameTime = 0.02f)
 		{
-			Time.time += Time.deltaTime;
-			Send("FixedUpdate");
+			Time.time += Time.deltaTime = frameTime;
+			for (; Due(fixedTime + Time.fixedDeltaTime); fixedTime += Time.fixedDeltaTime)
+				Send("FixedUpdate");
 			Contacts();
 			Send("Update");
 			foreach (var r in routines.ToArray())
@@ -368,7 +372,8 @@ namespace UnityEngine
 			if (SceneManager.requested != null)
 			{
 				foreach (var go in objects.ToArray())
-					DestroyNow(go);
+					if (!go.kept)
+						DestroyNow(go);
 				SceneManager.loadedScene = SceneManager.requested;
 				SceneManager.requested = null;
 			}
@@ -385,7 +390,7 @@ namespace UnityEngine
 			contacts.Clear();
 			PlayerPrefs.ints.Clear();
 			SceneManager.loadedScene = SceneManager.requested = null;
-			Time.time = 0;
+			Time.time = fixedTime = 0;
 		}
 
 		// Half a millisecond of slack keeps float sums of 0.02 from missing a due time.

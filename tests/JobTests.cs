@@ -64,6 +64,8 @@ public class JobTests
 		Engine.Step();
 		Assert.Equal(1, relayed);
 		Assert.Equal("1", SceneManager.loadedScene);
+		Engine.Step();
+		Assert.Equal(2, relayed);
 	}
 
 	[Fact]
@@ -130,6 +132,10 @@ public class JobTests
 		Input.Release(KeyCode.C);
 		Engine.Step();
 		Assert.Equal(-2, truck.GetComponent<Rigidbody>().centerOfMass.y);
+		Input.Press(KeyCode.W);
+		for (int i = 0; i < 100; i++)
+			Engine.Step(0.01f);
+		Assert.InRange(truck.MovSpeed, 2, 2.5f);
 	}
 
 	[Fact]
@@ -251,6 +257,8 @@ public class JobTests
 		Frames(90);
 		truck.transform.rotation = Quaternion.identity;
 		Frames(100);
+		truck.transform.rotation = Quaternion.Euler(0, 0, 320);
+		Frames(110);
 		Assert.Equal(5, truck.transform.position.x);
 		truck.transform.rotation = Quaternion.Euler(0, 0, 300);
 		Frames(99);
@@ -361,6 +369,17 @@ public class JobTests
 		Assert.Equal(new Vector3(2, 1, 2), body.velocity);
 		Frames(50);
 		Assert.Equal(z, camera.localPosition.z, 2);
+		truck.transform.position = new Vector3(-30, 0, 0);
+		Input.Release(KeyCode.W);
+		truck.Boost();
+		Frames(150);
+		Touch("Holder");
+		Assert.InRange(truck.MovSpeed, 7, 7.5f);
+		truck.Boost();
+		Frames(50);
+		Touch("Holder");
+		Frames(50);
+		Assert.InRange(truck.MovSpeed, 10, 11);
 	}
 
 	[Fact]
