@@ -218,8 +218,7 @@ public class CarMovement : MonoBehaviour
 	    if (MovSpeed == 0)
             return;
 
-        Vector3 moveHeavy = transform.position + (transform.forward * MovSpeed) * Time.fixedDeltaTime;
-        _rigidbody.MovePosition(moveHeavy);
+        _rigidbody.MovePosition(transform.position + (transform.forward * MovSpeed) * Time.fixedDeltaTime);
     }
 
     public void LateUpdate()
@@ -301,7 +300,7 @@ public class CarMovement : MonoBehaviour
 	    rotateSound = false;
 		
 	    foreach (var wheel in Wheels)
-		    wheel.transform.DOLocalRotate(new Vector3(0, 0, 0), 1f);
+		    wheel.transform.DOLocalRotate(Vector3.zero, 1f);
     }
 
     public void Boost()
@@ -375,7 +374,6 @@ public class CarMovement : MonoBehaviour
 	    
 	    if (other.tag.Equals("Holder0"))
 	    {
-		    var cachedSpeed = MovSpeed;
 		    DOTween.CompleteAll();
 		    Cameras[0].transform.DOLocalMove(startPosCamera, 1f);
 		    _rigidbody.velocity = new Vector3(_rigidbody.velocity.x / 2f, _rigidbody.velocity.y, _rigidbody.velocity.z / 3f);
@@ -403,7 +401,7 @@ public class CarMovement : MonoBehaviour
         DOTween.KillAll(true);
 	    Cameras[0].transform.DOLocalMove(startPosCamera, 1f);
 	    foreach (var wheel in Wheels)
-		    wheel.transform.DOLocalRotate(new Vector3(0, 0, 0), 0);
+		    wheel.transform.DOLocalRotate(Vector3.zero, 0);
 	    
 	    _rigidbody.velocity = Vector3.zero;
 	    _rigidbody.angularVelocity = Vector3.zero;
