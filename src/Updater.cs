@@ -26,8 +26,7 @@ public class Updater : MonoBehaviour
             // AddComponent runs Awake right away, which sets _instance before it is returned.
             if (_instance == null)
             {
-                GameObject GO = new GameObject("Updater");
-                GO.AddComponent<Updater>();
+                new GameObject("Updater").AddComponent<Updater>();
             }
 
             return _instance;
